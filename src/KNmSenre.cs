@@ -62,13 +62,10 @@ namespace KNmSenreBD
                     return System.DBNull.Value;
                 return ApplyUpdates;
             }
-            catch (TimeoutException )
+            catch (TimeoutException exc)
             {
-                InicializaServer();
-                ApplyUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (ApplyUpdates == null)
-                    return System.DBNull.Value;
-                return ApplyUpdates;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new COMException(exc.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -534,14 +531,10 @@ namespace KNmSenreBD
                 pDataOUT = pDataOutTempo;
                 return iReturn;
             }
-            catch (TimeoutException)
+            catch (TimeoutException exc)
             {
-                InicializaServer();
-                var sDataIN = (Object[])pDataIN;
-                object[] pDataOutTempo;
-                var iReturn = com.EjecutarSQL(sDataIN, out pDataOutTempo, out pStError);
-                pDataOUT = pDataOutTempo;
-                return iReturn;
+                // The server may still be executing the statement, so it is not sent again.
+                throw new COMException(exc.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

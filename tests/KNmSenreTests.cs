@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -169,6 +170,40 @@ namespace KNmSenreBD.Tests
             }
             finally
             {
+                Console.SetOut(consola);
+            }
+        }
+
+        [Fact]
+        public void UnaActualizacionQueVenceNoSeEnviaDeNuevo()
+        {
+            object datosSalida, ownerData = "";
+            string error;
+            int errores;
+            var otro = Conectar(puerto);
+            Login(senre, "ana", "secreto", out datosSalida, out error);
+            Login(otro, "luis", "clave", out datosSalida, out error);
+            foreach (var conexion in new[] { senre, otro })
+            {
+                var canal = (IContextChannel)typeof(KNmSenre).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(conexion);
+                canal.OperationTimeout = TimeSpan.FromSeconds(1);
+            }
+            var consola = Console.Out;
+            var salida = new StringWriter();
+            Console.SetOut(salida);
+            ServidorAplicacion.Demora = TimeSpan.FromSeconds(2);
+            try
+            {
+                var excepcion = Assert.Throws<COMException>(() => senre.AS_ApplyUpdates("Vence", new byte[] { 5 }, 0, out errores, ref ownerData));
+                Assert.Contains("El tiempo de inactividad ha sido superado", excepcion.Message);
+                excepcion = Assert.Throws<COMException>(() => otro.EjecutarSQL(new object[] { "insert" }, out datosSalida, out error));
+                Assert.Contains("El tiempo de inactividad ha sido superado", excepcion.Message);
+                Assert.Single(salida.ToString().Split('\n'), linea => linea.StartsWith("AS_ApplyUpdates("));
+                Assert.Single(salida.ToString().Split('\n'), linea => linea.StartsWith("EjecutarSQL("));
+            }
+            finally
+            {
+                ServidorAplicacion.Demora = TimeSpan.Zero;
                 Console.SetOut(consola);
             }
         }

@@ -15,6 +15,12 @@ namespace AppServer
         static readonly ConcurrentDictionary<string, object> paquetes = new ConcurrentDictionary<string, object>();
 
         /// <summary>
+        /// How long AS_ApplyUpdates and EjecutarSQL wait, once their work is done, before they
+        /// answer; a test sets it to make the client's call time out.
+        /// </summary>
+        public static TimeSpan Demora = TimeSpan.Zero;
+
+        /// <summary>
         /// Opens the service on the port; the caller closes the host it returns.
         /// </summary>
         public static ServiceHost Abrir(int puerto)
@@ -52,6 +58,7 @@ namespace AppServer
         {
             Registrar("AS_ApplyUpdates", ProviderName, Delta, MaxErrors, OwnerData);
             paquetes[ProviderName] = Delta;
+            Thread.Sleep(Demora);
             ErrorCount = 0;
             return null;
         }
@@ -147,6 +154,7 @@ namespace AppServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Registrar("EjecutarSQL", pDataIN);
+            Thread.Sleep(Demora);
             pDataOUT = pDataIN;
             pStError = "";
             return pDataIN.Length;
