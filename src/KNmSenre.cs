@@ -281,9 +281,8 @@ namespace KNmSenreBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // The login call also overwrites g_data_out and g_Txterror. Because ProgramLogin
-            // swallows communication and timeout errors and returns 0, a reconnect whose login
-            // cannot reach the server does not throw here.
+            // The login call also overwrites g_data_out and g_Txterror. ProgramLogin also returns 1
+            // when it cannot reach the server, so such a reconnect throws here too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);        
         }
@@ -293,7 +292,9 @@ namespace KNmSenreBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel without closing the previous one.
+            // The previous channel, often faulted, is aborted before it is replaced.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KNmSenreBD.ServiceReference.IKNmSenreWCF>(valueA, valueB).Channel;
         }
 
@@ -305,8 +306,8 @@ namespace KNmSenreBD
         }
 
         /// <summary>
-        /// Returns the service result code. On a lost connection or a timeout it returns 0 with the
-        /// exception text in p_txtError and 0 in p_data_out, instead of throwing.
+        /// Returns the service result code. On a lost connection or a timeout it returns 1, a failed
+        /// login, with the exception text in p_txtError and 0 in p_data_out, instead of throwing.
         /// </summary>
         public int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError)
         {
@@ -329,13 +330,13 @@ namespace KNmSenreBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

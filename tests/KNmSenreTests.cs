@@ -71,11 +71,11 @@ namespace KNmSenreBD.Tests
         }
 
         [Fact]
-        public void LoginSinServidorDevuelveCeroConElError()
+        public void LoginSinServidorDevuelveUnoConElError()
         {
             object datosSalida;
             string error;
-            Assert.Equal(0, Login(Conectar(PuertoLibre()), "ana", "secreto", out datosSalida, out error));
+            Assert.Equal(1, Login(Conectar(PuertoLibre()), "ana", "secreto", out datosSalida, out error));
             Assert.NotEmpty(error);
         }
 
