@@ -31,8 +31,8 @@ namespace KNmSenreBD
         /// Arguments of the last Set_Appserver call, reused by InicializaServer to rebuild the
         /// channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -280,22 +280,22 @@ namespace KNmSenreBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // The login call also overwrites g_data_out and g_Txterror. ProgramLogin also returns 1
             // when it cannot reach the server, so such a reconnect throws here too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);        
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
 
             // The previous channel, often faulted, is aborted before it is replaced.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmSenreBD.ServiceReference.IKNmSenreWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmSenreBD.ServiceReference.IKNmSenreWCF>(servidor, puerto).Channel;
         }
 
         /// <summary>

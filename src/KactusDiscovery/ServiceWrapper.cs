@@ -7,17 +7,17 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the WCF channel to the application server: valueA is its host name and valueB its
-    /// port, and the contract T is served at net.tcp://valueA:valueB/T.
+    /// Builds the WCF channel to the application server: servidor is its host name and puerto its
+    /// port, and the contract T is served at net.tcp://servidor:puerto/T.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             var binding = new NetTcpBinding(SecurityMode.None);
-            var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            var address = new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name);
             try
             {
                 Channel = new ChannelFactory<T>(binding, address).CreateChannel();
