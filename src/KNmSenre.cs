@@ -90,7 +90,7 @@ namespace KNmSenreBD
             object[] sParams;
             // The service expects object[]. A single value, or the emptied DBNull, is wrapped in a
             // one-element array; for example "" becomes { "" }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 sParams = (object[])Params;
             }
@@ -346,7 +346,7 @@ namespace KNmSenreBD
 
         public int Generic(Object pDataIN, out Object pDataOUT)
         {
-            object[] sDataIN = null;
+            object[] sDataIN;
             // DBNull is sent as a one-element array holding an empty string; any other value must
             // be an object[].
             if (!(pDataIN is System.DBNull))
